@@ -65,6 +65,14 @@ public class LoginData
 }
 
 [Serializable]
+public class ResponseLogin
+{
+    public string result;
+    public LoginData data;
+    public string text;
+}
+
+[Serializable]
 public class LogoutData
 {
     // Empty indeed

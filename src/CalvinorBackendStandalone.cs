@@ -13,10 +13,9 @@ public static class CalvinorBackendStandalone
     private static StreamWriter LogWriter = null;
     private static string STATE_SEPARATOR = "||:||";
     /// <summary>
-    /// "hh" is the 12-hour clock with no AM/PM marker, so a time like 14:05 and one like 02:05 come
-    /// out the same, for example "2024-01-01 02-05-00".
+    /// "HH" is the 24-hour clock, so 14:05 comes out as "2024-01-01 14-05-00".
     /// </summary>
-    private static readonly string DATETIME_FORMAT = "yyyy-MM-dd hh-mm-ss";
+    private static readonly string DATETIME_FORMAT = "yyyy-MM-dd HH-mm-ss";
 
     /// <summary>
     /// Stays null until GetState first loads it from PlayerPrefs, and after that it acts as the

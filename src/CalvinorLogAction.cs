@@ -28,14 +28,14 @@ public class CalvinorLogAction : MonoBehaviour {
                 break;
             case CalvinorLogActionType.NEXT:
                 if( SceneScript.THIS != null ) {
-                    // The default text is used only when the ActionInfo field is exactly empty.
-                    CalvinorBackend.THIS.LogAction( actionType, ActionInfo == "" ? "další (action " + SceneScript.THIS.ActionIndex + ")" : ActionInfo );
+                    // The default text is used only when the actionInfo parameter is exactly empty.
+                    CalvinorBackend.THIS.LogAction( actionType, actionInfo == "" ? "další (action " + SceneScript.THIS.ActionIndex + ")" : actionInfo );
                 } else {
-                    CalvinorBackend.THIS.LogAction( actionType, ActionInfo == "" ? "další" : ActionInfo );
+                    CalvinorBackend.THIS.LogAction( actionType, actionInfo == "" ? "další" : actionInfo );
                 }
                 break;
             case CalvinorLogActionType.BACK:
-                CalvinorBackend.THIS.LogAction( actionType, ActionInfo == "" ? "zpět" : ActionInfo );
+                CalvinorBackend.THIS.LogAction( actionType, actionInfo == "" ? "zpět" : actionInfo );
                 break;
             case CalvinorLogActionType.SUBTITLES:
                 // Each branch logs the text for the opposite of the current Subtitles value.

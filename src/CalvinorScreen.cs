@@ -72,7 +72,7 @@ public class CalvinorScreen : MonoBehaviour {
 
                 // The puzzle screen runs outside any chapter, so it takes the variant of the first
                 // configured chapter.
-                CalvinorState.THIS.Variant = CalvinorState.THIS.GetChapterVariant(CalvinorChaptersConfig.THIS.Config.Chapters[0].name);
+                CalvinorState.THIS.Variant = CalvinorState.THIS.GetChapterVariant(CalvinorChaptersConfig.THIS.Config.Chapters[0].ChapterName);
 
                 // tady se pak zavolá CalvinorScreen.ActivateScreen() podle aktivní kapitoly.
                 ActivateScreen();
@@ -96,6 +96,20 @@ public class CalvinorScreen : MonoBehaviour {
 
     void Update()
     {
+        // The skip flags are handed on: to the scene's script, or to a helper kept across loads.
+        if (DEBUG_SKIP)
+        {
+            DEBUG_SKIP = false;
+            if (SceneScript.THIS != null)
+            {
+                SceneScript.THIS.DEBUG_SKIP = true;
+            }
+        }
+        if (DEBUG_SKIP_TO_LAST_SCENE)
+        {
+            DEBUG_SKIP_TO_LAST_SCENE = false;
+            new GameObject(nameof(DebugSkipToLastScene)).AddComponent<DebugSkipToLastScene>();
+        }
     }
 
     void UpdateVariants()

@@ -429,14 +429,15 @@ public class CalvinorState : MonoBehaviour
         }
         set
         {
-            // Chapter-scoped screen keys are written only while a chapter runs. PrevScreen is
-            // written only when a running screen was already stored. The global RunningScreen is
+            // Chapter-scoped screen keys are written only while a chapter runs. PrevScreen keeps
+            // the screen that was running before, when one was stored. The global RunningScreen is
             // always updated.
             if (ChapterName != "")
             {
-                if (AsString().GetChapterState("RunningScreen", "") != "")
+                string prevScreen = AsString().GetChapterState("RunningScreen", "");
+                if (prevScreen != "")
                 {
-                    AsString().SetChapterState("PrevScreen", value);
+                    AsString().SetChapterState("PrevScreen", prevScreen);
                 }
                 AsString().SetChapterState("LastScreen", value);
                 AsString().SetChapterState("RunningScreen", value);
@@ -970,12 +971,12 @@ public class CalvinorState : MonoBehaviour
 
     public long GetFirstFinishedTimeSecs(string chapterName, int puzzleIndex)
     {
-        return GetTimeSecs(chapterName + "." + puzzleIndex.ToString() + "..first.finished_time");
+        return GetTimeSecs(chapterName + "." + puzzleIndex.ToString() + ".first.finished_time");
     }
 
     public long GetLastFinishedTimeSecs(string chapterName, int puzzleIndex)
     {
-        return GetTimeSecs(chapterName + "." + puzzleIndex.ToString() + "..last.finished_time");
+        return GetTimeSecs(chapterName + "." + puzzleIndex.ToString() + ".last.finished_time");
     }
 
     public bool IsChapterRunning(string chapterName, bool defaultValue = false)

@@ -57,9 +57,9 @@ public class SAHide : ScriptActionBase
             else if(IsSpriteRenderer)
             {
                 SpriteRenderer spriteRenderer = UFind.FirstAll<SpriteRenderer>(go);
-                // Sprites fade over FadeInTime and stay active at alpha 0 after the fade; they are
+                // Sprites fade over FadeOutTime and stay active at alpha 0 after the fade; they are
                 // not deactivated.
-                Tween = TweenSRA.Add(spriteRenderer.gameObject, CalvinorFadeConfig.THIS.FadeInTime, 0).EaseInOutCubic().Then(() =>
+                Tween = TweenSRA.Add(spriteRenderer.gameObject, CalvinorFadeConfig.THIS.FadeOutTime, 0).EaseInOutCubic().Then(() =>
                 {
                     TweenFinished = true;
                 });

@@ -53,15 +53,14 @@ public class SAHideBlur : ScriptActionBase
 			time = 0;
 		}
 
-		// The countdown starts at HideTime but is divided by ShowTime; with different values the
-		// fade does not start at the current blur.
-		blurSizeCurr = Mathf.Lerp(blurSizeTarget, origBlurSize, time / CalvinorBlurConfig.THIS.ShowTime);
+		// time / HideTime drops from 1 to 0, so the fade starts at the current blur.
+		blurSizeCurr = Mathf.Lerp(blurSizeTarget, origBlurSize, time / CalvinorBlurConfig.THIS.HideTime);
 		Metadata.BlurImage.SetBlurSize(blurSizeCurr);
 		blurColorCurr = new Color(
-			Mathf.Lerp(blurColorTarget.r, origBlurColor.r, time / CalvinorBlurConfig.THIS.ShowTime), 
-			Mathf.Lerp(blurColorTarget.g, origBlurColor.g, time / CalvinorBlurConfig.THIS.ShowTime), 
-			Mathf.Lerp(blurColorTarget.b, origBlurColor.b, time / CalvinorBlurConfig.THIS.ShowTime), 
-			Mathf.Lerp(blurColorTarget.a, origBlurColor.a, time / CalvinorBlurConfig.THIS.ShowTime));
+			Mathf.Lerp(blurColorTarget.r, origBlurColor.r, time / CalvinorBlurConfig.THIS.HideTime), 
+			Mathf.Lerp(blurColorTarget.g, origBlurColor.g, time / CalvinorBlurConfig.THIS.HideTime), 
+			Mathf.Lerp(blurColorTarget.b, origBlurColor.b, time / CalvinorBlurConfig.THIS.HideTime), 
+			Mathf.Lerp(blurColorTarget.a, origBlurColor.a, time / CalvinorBlurConfig.THIS.HideTime));
 		Metadata.BlurImage.SetBlurColor(blurColorCurr);
 
         if (time != 0)

@@ -64,6 +64,13 @@ public class SceneScript: MonoBehaviour {
 		if(Action == null) {
 			return;
 		}
+		// The debug skip jumps to the last action, the scene's SANextScene.
+		if(DEBUG_SKIP) {
+			DEBUG_SKIP = false;
+			Action?.Stop();
+			GoToAndStart(Actions.Length - 1);
+			State = SceneScriptState.RUNNING;
+		}
 
 		// Up to 50 state transitions happen in one frame, so actions that finish instantly run
 		// back to back without a frame between them.

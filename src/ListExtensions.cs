@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+public static class ListExtensions
+{
+    static readonly System.Random random = new System.Random();
+
+    /// <summary>
+    /// Shuffles the list in place (Fisher–Yates).
+    /// </summary>
+    public static void Shuffle<T>(this IList<T> list)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = random.Next(i + 1);
+            T tmp = list[i];
+            list[i] = list[j];
+            list[j] = tmp;
+        }
+    }
+}
