@@ -59,10 +59,12 @@ public class Game
         switch (words[0])
         {
             case "click":
-                var button = GameObject.Find(arg(1))?.GetComponentInChildren<Button>();
+                // The name is the rest of the line: object names may hold spaces ("Answer blue").
+                var clicked = string.Join(" ", words.Skip(1));
+                var button = GameObject.Find(clicked)?.GetComponentInChildren<Button>();
                 if (button == null || !button.interactable)
                 {
-                    return arg(1) + ": no usable button\n";
+                    return clicked + ": no usable button\n";
                 }
                 button.onClick.Invoke();
                 break;

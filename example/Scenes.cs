@@ -277,8 +277,8 @@ public static class Scenes
         var dialogs = Obj("Dialogs", canvas).AddComponent<Dialogs>();
         dialogs.Dialog = Obj("Dialog", dialogs.gameObject, false);
         dialogs.Text = Text(dialogs.Dialog, "");
-        dialogs.YesText = Btn("Yes", dialogs.Dialog, "", dialogs.YesClicked).GetComponentInChildren<TextMeshProUGUI>();
-        dialogs.NoText = Wire<DialogNoButton>(Btn("No", dialogs.Dialog, ""), b => b.Clicked).GetComponentInChildren<TextMeshProUGUI>();
+        dialogs.YesText = Btn("Yes", dialogs.Dialog, "", dialogs.YesClicked).GetComponentInChildren<TextMeshProUGUI>(true);
+        dialogs.NoText = Wire<DialogNoButton>(Btn("No", dialogs.Dialog, ""), b => b.Clicked).GetComponentInChildren<TextMeshProUGUI>(true);
 
         var drag = Obj("Draggable", canvas);
         drag.AddComponent<Image>();

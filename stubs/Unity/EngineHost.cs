@@ -79,12 +79,22 @@ namespace UnityEngine
             Application.dataDir = dir;
         }
 
-        // OnApplicationQuit on every live component, then every object is destroyed (OnDestroy).
+        // OnApplicationQuit on every live component, then the active scene is unloaded (OnDestroy,
+        // sceneUnloaded) and the objects kept across loads are destroyed (OnDestroy).
         public static void Quit()
         {
             foreach (Component c in components.Where(c => c).ToArray())
             {
                 SafeCall(c, "OnApplicationQuit");
+            }
+            foreach (GameObject go in active.GetRootGameObjects())
+            {
+                Destroy(go);
+            }
+            FinishDestroys();
+            if (active.name != "")
+            {
+                SceneManager.RaiseUnloaded(active);
             }
             foreach (GameObject go in objects.Where(go => go && go.transform.parent == null).ToArray())
             {
