@@ -225,7 +225,8 @@ public static class Scenes
         var canvas = Screen(Login, false);
         if (AutoUser != null)
         {
-            var auto = Obj("AutoLogger", canvas).AddComponent<AutoLogger>();
+            // On the backend's object, which is kept across loads, so it sees the menu's chapter buttons.
+            var auto = GameObject.Find("CalvinorBackend").AddComponent<AutoLogger>();
             auto.user = AutoUser;
             auto.startChapter = AutoChapter;
             auto.variant = AutoVariant;
