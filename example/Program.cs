@@ -130,6 +130,11 @@ public class Game
         {
             text.Append(" \"" + label.text + "\"");
         }
+        var image = go.GetComponent<Image>();
+        if (image != null && image.sprite != null && image.sprite.name != "")
+        {
+            text.Append(" [picture " + image.sprite.name + "]");
+        }
         var field = go.GetComponent<TMP_InputField>();
         if (field != null)
         {

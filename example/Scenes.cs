@@ -376,12 +376,14 @@ public static class Scenes
             Log<CalvinorLogAction>(go, CalvinorLogActionType.GENERIC, "QUIZ CLICK", option);
             var answer = go.AddComponent<CalvinorQuizButton>();
             answer.LogOption = option;
-            answer.TextOption = "Answer " + option;
             answer.CorrectAnswer = correct;
             answer.AudioClip = Clip("answer-" + option, 1);
             var visuals = Btn("Visuals", go, "", answer.Clicked);
             answer.text = visuals.GetComponentInChildren<TextMeshProUGUI>();
+            // The answer is drawn in its picture, which the single-choice quiz shuffles among the slots.
             answer.image = Obj("Image", visuals).AddComponent<Image>();
+            answer.image.sprite = BlankSprite();
+            answer.image.sprite.name = option;
             answer.selectedOverlay = Obj("Overlay", go);
             answer.selectedOverlay.AddComponent<Image>();
         }
