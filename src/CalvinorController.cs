@@ -161,6 +161,9 @@ public class CalvinorController : MonoBehaviour
     {
         if (ChapterScene_CanDoBack())
         {
+            // With the running screen cleared, the screen reached keeps itself as PrevScreen, so it
+            // offers no Back to the screen just left: Back goes one level, never forward.
+            CalvinorState.THIS.AsString().SetChapterState("RunningScreen", "");
             SceneSwitcherController.THIS.SwitchToScene(CalvinorState.THIS.AsString().GetChapterState("PrevScreen", ""));
         }
     }

@@ -96,6 +96,11 @@ public class CalvinorScreen : MonoBehaviour {
 
     void Update()
     {
+        // ExecuteInEditMode runs Update in the editor too; the skip flags act in play only.
+        if (!Application.isPlaying)
+        {
+            return;
+        }
         // The skip flags are handed on: to the scene's script, or to a helper kept across loads.
         if (DEBUG_SKIP)
         {

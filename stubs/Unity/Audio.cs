@@ -26,14 +26,15 @@ namespace UnityEngine
         // As in the engine, a paused source does not count as playing.
         public bool isPlaying => playing && !paused;
 
-        // Plays from the current time; a source that is already playing (or paused) starts again from 0.
+        // Plays from the current time: a paused source goes on from where it was paused, one that
+        // is playing starts again from 0.
         public void Play()
         {
             if (clip == null)
             {
                 return;
             }
-            if (playing)
+            if (playing && !paused)
             {
                 time = 0;
             }
