@@ -16,8 +16,6 @@ namespace UnityEngine
     {
         None = 0,
         Backspace = 8,
-        Return = 13,
-        Escape = 27,
         Space = 32,
     }
 
@@ -52,11 +50,6 @@ namespace UnityEngine
 
         public static bool isEditor => false;
         public static bool isPlaying => true;
-
-        public static void Quit()
-        {
-            EngineHost.QuitRequested = true;
-        }
     }
 
     public static class Debug
@@ -111,8 +104,6 @@ namespace UnityEngine
         public static Color black => new Color(0, 0, 0);
         public static Color yellow => new Color(1, 0.92f, 0.016f);
 
-        public static bool operator ==(Color x, Color y) => x.Equals(y);
-        public static bool operator !=(Color x, Color y) => !x.Equals(y);
         public bool Equals(Color o) => r == o.r && g == o.g && b == o.b && a == o.a;
         public override bool Equals(object o) => o is Color c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
@@ -129,7 +120,6 @@ namespace UnityEngine
         }
 
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static bool operator ==(Vector2 p, Vector2 q) => p.Equals(q);
         public static bool operator !=(Vector2 p, Vector2 q) => !p.Equals(q);
         public bool Equals(Vector2 o) => x == o.x && y == o.y;
@@ -150,8 +140,6 @@ namespace UnityEngine
 
         public static Vector3 one => new Vector3(1, 1, 1);
 
-        public static bool operator ==(Vector3 p, Vector3 q) => p.Equals(q);
-        public static bool operator !=(Vector3 p, Vector3 q) => !p.Equals(q);
         public bool Equals(Vector3 o) => x == o.x && y == o.y && z == o.z;
         public override bool Equals(object o) => o is Vector3 v && Equals(v);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
@@ -193,17 +181,5 @@ namespace UnityEngine
         public string fileName;
         public string menuName;
         public int order;
-    }
-
-    public class SerializeField : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute
-    {
-        public RequireComponent(Type type)
-        {
-        }
     }
 }

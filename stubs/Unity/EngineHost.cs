@@ -23,9 +23,6 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static bool building;
 
-        // Set by Application.Quit; the host reads it.
-        public static bool QuitRequested { get; internal set; }
-
         public static void RegisterScene(string name, Action build)
         {
             builders[name] = build;
@@ -119,7 +116,6 @@ namespace UnityEngine
             building = false;
             keysUp.Clear();
             keysReleased.Clear();
-            QuitRequested = false;
             SceneManager.ClearSubscribers();
             PlayerPrefs.DropCache();
             Time.deltaTime = 0;

@@ -27,12 +27,9 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
-
-        public bool isDone => webRequest.isDone;
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -63,7 +60,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             task = Task.Run(Send);
-            return new UnityWebRequestAsyncOperation { webRequest = this };
+            return new UnityWebRequestAsyncOperation();
         }
 
         async Task Send()
@@ -87,10 +84,6 @@ namespace UnityEngine.Networking
                 outcome = Result.ConnectionError;
                 error = e.Message;
             }
-        }
-
-        public void Dispose()
-        {
         }
     }
 }

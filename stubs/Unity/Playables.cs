@@ -4,7 +4,7 @@ namespace UnityEngine.Playables
 {
     public enum PlayState { Paused, Playing }
 
-    public enum DirectorUpdateMode { DSPClock, GameTime, UnscaledGameTime, Manual }
+    public enum DirectorUpdateMode { DSPClock, GameTime }
 
     public class PlayableDirector : Behaviour
     {

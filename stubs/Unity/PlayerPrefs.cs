@@ -8,24 +8,20 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> values;
+        static Dictionary<string, string> values;
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
-        static Dictionary<string, object> Values
+        static Dictionary<string, string> Values
         {
             get
             {
                 if (values == null)
                 {
-                    values = new Dictionary<string, object>();
+                    values = new Dictionary<string, string>();
                     if (File.Exists(FilePath))
                     {
-                        var stored = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(FilePath));
-                        foreach (var kv in stored)
-                        {
-                            values[kv.Key] = kv.Value.ValueKind == JsonValueKind.Number ? kv.Value.GetInt32() : kv.Value.GetString();
-                        }
+                        values = JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath));
                     }
                 }
                 return values;
@@ -34,7 +30,7 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue = "")
         {
-            return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+            return Values.TryGetValue(key, out string s) ? s : defaultValue;
         }
 
         public static void SetString(string key, string value)
@@ -42,29 +38,9 @@ namespace UnityEngine
             Values[key] = value;
         }
 
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            Values[key] = value;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
         }
 
         public static void Save()

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's Texture2D, Sprite and Material; not the real engine.
 // Pixels and material values are kept in memory only; nothing is uploaded or drawn.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -35,11 +34,6 @@ namespace UnityEngine
             return (Color[])pixels.Clone();
         }
 
-        public void SetPixels(Color[] colors)
-        {
-            Array.Copy(colors, pixels, pixels.Length);
-        }
-
         public void Apply()
         {
         }
@@ -48,25 +42,18 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect };
+            return new Sprite { texture = texture };
         }
     }
 
-    // The stand-in allows a parameterless material (the engine's takes a shader); a property
-    // exists once it has been set.
+    // The stand-in allows a parameterless material (the engine's takes a shader); a float not yet
+    // set reads 0.
     public class Material : Object
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
-        public bool HasProperty(string name)
-        {
-            return floats.ContainsKey(name) || colors.ContainsKey(name);
-        }
 
         public float GetFloat(string name)
         {
@@ -76,16 +63,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value)
         {
             floats[name] = value;
-        }
-
-        public Color GetColor(string name)
-        {
-            return colors.TryGetValue(name, out Color c) ? c : new Color(0, 0, 0, 0);
-        }
-
-        public void SetColor(string name, Color value)
-        {
-            colors[name] = value;
         }
     }
 }

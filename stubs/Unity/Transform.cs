@@ -14,11 +14,7 @@ namespace UnityEngine
         public Vector3 position;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent
-        {
-            get { return parentT; }
-            set { SetParent(value); }
-        }
+        public Transform parent => parentT;
 
         public int childCount => children.Count;
 

@@ -50,7 +50,6 @@ namespace UnityEngine.UI
         public Sprite highlightedSprite;
         public Sprite pressedSprite;
         public Sprite selectedSprite;
-        public Sprite disabledSprite;
     }
 }
 

@@ -12,8 +12,8 @@ namespace Uween
     public abstract class Tween : MonoBehaviour
     {
         public float duration;
-        public float elapsed;
-        public Func<float, float> easing = t => t;
+        float elapsed;
+        internal Func<float, float> easing = t => t;
         internal readonly List<Action> callbacks = new List<Action>();
         internal bool finished;
         bool begun;
