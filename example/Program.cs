@@ -131,9 +131,29 @@ public class Game
             text.Append(" \"" + label.text + "\"");
         }
         var image = go.GetComponent<Image>();
-        if (image != null && image.sprite != null && image.sprite.name != "")
+        if (image != null && !image.enabled)
+        {
+            text.Append(" [image off]");
+        }
+        else if (image != null && image.sprite != null && image.sprite.name != "")
         {
             text.Append(" [picture " + image.sprite.name + "]");
+        }
+        // A puzzle-screen piece: its fill-coloured pixels against those still blank.
+        var puzzle = t.parent?.GetComponent<PuzzleGathered>();
+        if (puzzle != null && image != null && image.enabled)
+        {
+            var pixels = image.sprite.texture.GetPixels();
+            int filled = pixels.Count(c => c.Equals(puzzle.FillColor)), blank = pixels.Count(c => c.a == 0);
+            text.Append($" [filled {100 * filled / (filled + blank)}%]");
+        }
+        if (t is RectTransform && !t.localScale.Equals(Vector3.one))
+        {
+            text.Append($" [scale {t.localScale.x:0.##} {t.localScale.y:0.##}]");
+        }
+        if (t is RectTransform && !t.position.Equals(new Vector3(0, 0)))
+        {
+            text.Append($" [at {t.position.x:0.##} {t.position.y:0.##}]");
         }
         var field = go.GetComponent<TMP_InputField>();
         if (field != null)

@@ -259,11 +259,13 @@ public static class Scenes
             Obj("Outline", go, false).AddComponent<Image>();
             var pieces = Obj("Pieces", go).AddComponent<CalvinorPuzzlePieces>();
             pieces.emptyPuzzlePiece = BlankSprite();
+            pieces.emptyPuzzlePiece.name = "empty";
             pieces.puzzlePieces = new Image[CalvinorState.CHAPTER_PUZZLE_PIECES];
             for (int p = 0; p < pieces.puzzlePieces.Length; p++)
             {
                 pieces.puzzlePieces[p] = Obj("Piece" + p, pieces.gameObject).AddComponent<Image>();
                 pieces.puzzlePieces[p].sprite = BlankSprite();
+                pieces.puzzlePieces[p].sprite.name = "piece";
             }
         }
         Next(canvas);
