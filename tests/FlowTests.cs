@@ -159,6 +159,24 @@ public class FlowTests
         Assert.True(State.IsChapterOpened("CH1"));
         Assert.False(State.IsChapterOpened("CH2"));
         Assert.Contains("[AT=ROUND ADVANCE]", Play.Log);
+
+        // Past rounds 2 and 1 mixed: neither rounds nor variants advance.
+        State.SetChapterPuzzleIndex("CH1", 2);
+        State.AsString().SetGlobalState("CH1.2.first.finished_time", yesterday);
+        State.AsString().SetGlobalState("CH2.1.first.finished_time", yesterday);
+        State.EvaluateChapters(chapters);
+        Assert.Equal(1, State.GetChapterPuzzleIndex("CH2"));
+
+        // From round 2 on, all finished a day ago: the variants advance and the chapters restart.
+        State.SetChapterPuzzleIndex("CH2", 2);
+        State.AsString().SetGlobalState("CH2.2.first.finished_time", yesterday);
+        State.EvaluateChapters(chapters);
+        Assert.Equal("b", State.GetChapterVariant("CH1"));
+        Assert.Equal("b", State.GetChapterVariant("CH2"));
+        Assert.Equal(0, State.GetChapterPuzzleIndex("CH2"));
+        Assert.True(State.IsChapterOpened("CH1"));
+        Assert.False(State.IsChapterOpened("CH2"));
+        Assert.Contains("[AT=VARIANT ADVANCE]", Play.Log);
     }
 
     [Fact]
@@ -174,6 +192,7 @@ public class FlowTests
         game.Wait(1.5f);
         Assert.Equal("1.01_INTRO", Play.Scene);
         Assert.Contains("[AT=BACK]", Play.Log);
+        Assert.Null(Play.Find("Back")); // one level only: no Back forward to the quiz
     }
 
     [Fact]

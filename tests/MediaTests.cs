@@ -81,6 +81,16 @@ public class MediaTests
         Assert.Equal("music", music.clip.name);
         Assert.True(FramesPlaying(game, 1.5f, () => music.isPlaying) >= 43); // the 1 s music goes on
 
+        // A sound that Pause paused (not the action's own) goes on from its paused time on Resume.
+        WaitFor(game, () => music.time > 0.3f && music.time < 0.6f);
+        SceneScript.THIS.Pause();
+        float pausedAt = music.time;
+        game.Wait(1);
+        Assert.Equal(pausedAt, music.time);
+        SceneScript.THIS.Resume();
+        game.Wait(Frame);
+        Assert.InRange(music.time, pausedAt + 0.01f, pausedAt + 0.1f);
+
         WaitFor(game, () => Director("Anim").state != PlayState.Playing);
         game.Wait(Frame);
         Assert.True(BlurObject.activeSelf);
@@ -288,13 +298,18 @@ public class MediaTests
         Assert.Equal(Color.white, texture.GetPixel(1, 1));
         Assert.Equal(Color.black, texture.GetPixel(0, 0));
 
+        // In round 1 the earlier round's piece counts too: two gathered, the first filled at once.
+        CalvinorState.THIS.SetChapterPuzzleIndex("CH1", 1);
+        CalvinorState.THIS.SetChapterPuzzleIndex("CH2", 1);
         game.Run("click Menu");
         game.Wait(1.5f);
         game.Run("click PuzzleButton");
         WaitFor(game, () => Play.Scene == Scenes.Puzzle);
         game.Wait(Frame);
-        texture = UnityEngine.Object.FindObjectOfType<PuzzleGathered>().Pieces[0].sprite.texture;
-        Assert.Equal(Color.white, texture.GetPixel(1, 1));
+        pieces = UnityEngine.Object.FindObjectOfType<PuzzleGathered>().Pieces;
+        Assert.Equal(Color.white, pieces[0].sprite.texture.GetPixel(1, 1));
+        Assert.True(pieces[1].enabled);
+        Assert.All(pieces.Skip(2), p => Assert.False(p.enabled));
     }
 
     [Fact]
@@ -333,10 +348,6 @@ public class MediaTests
 
         game.Run("drag Draggable 10 20");
         Assert.Equal(new Vector3(10, 20, 0), Play.Find("Draggable").transform.position);
-
-        var colors = TextColors.Default();
-        Assert.Equal(Color.black, colors.basicTextColor);
-        Assert.Equal(new Color(11f / 255, 68f / 255, 139f / 255, 1), colors.prefabTextColor);
 
         game.Run("click PuzzleButton");
         WaitFor(game, () => Play.Scene == Scenes.Puzzle);

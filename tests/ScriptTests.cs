@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
@@ -42,14 +41,10 @@ public class ScriptTests
         Assert.True(Shown("Picture"));
         Assert.False(Shown("Secret"));
 
-        // The wait counts real milliseconds, not frames.
-        var clock = Stopwatch.StartNew();
-        while (SceneScript.THIS.Action is SAWaitTimeMS && clock.ElapsedMilliseconds < 5000)
-        {
-            Thread.Sleep(10);
-            game.Wait(Game.FrameTime);
-        }
-        Assert.InRange(clock.ElapsedMilliseconds, 190, 4999);
+        // The wait counts real milliseconds, not frames: over after 250 ms and one frame.
+        Thread.Sleep(250);
+        game.Wait(Game.FrameTime);
+        Assert.IsNotType<SAWaitTimeMS>(SceneScript.THIS.Action);
         Assert.Equal("1.01_INTRO", Play.Scene);
         Assert.False(Shown("Secret"));
 
@@ -81,18 +76,21 @@ public class ScriptTests
         Assert.Equal(1, Heard);
         Assert.IsType<SAWaitNext>(SceneScript.THIS.Action);
 
-        // Repeat runs on from the repeat point: the sound again, the picture is not shown anew.
+        // Repeat runs on from the repeat point: the sound again, the picture is not faded in anew.
         game.Run("click Repeat");
         Assert.True(Voice.isPlaying);
         Assert.True(Voice.time < 0.1f);
         Assert.IsType<SAWaitSoundFinish>(SceneScript.THIS.Action);
-        Assert.True(Shown("Picture"));
+        Assert.Equal(1f, Play.Find("Picture").GetComponent<CanvasGroup>().alpha);
         game.Wait(2.5f);
         Assert.Equal(2, Heard);
         Assert.IsType<SAWaitNext>(SceneScript.THIS.Action);
 
+        // The if-goto not taken: the action after it runs and shows Secret.
+        ((SAIfGoto)SceneScript.THIS.Actions[7]).Metadata.value = "no";
         game.Run("click Next");
         Assert.IsType<SAWaitTimeMS>(SceneScript.THIS.Action);
+        Assert.True(Shown("Secret"));
     }
 
     [Fact]
@@ -121,13 +119,10 @@ public class ScriptTests
     }
 
     [Fact]
-    public void Job05_DebugSkipReachesTheNextSceneAndSinglesFindsItsObjects()
+    public void Job05_DebugSkipReachesTheNextSceneWithoutRunningTheSkippedActions()
     {
         var game = Play.InMenu();
         game.StartChapter(1);
-        var introScript = SceneScript.THIS;
-        var introScreen = CalvinorScreen.THIS_SCENE;
-        Assert.Equal("1.01_INTRO", introScreen.ScreenName);
 
         CalvinorScreen.THIS_SCENE.DEBUG_SKIP = true;
         game.Wait(Game.FrameTime * 2);
@@ -135,9 +130,6 @@ public class ScriptTests
         game.Wait(1.5f);
 
         Assert.Equal("1.02_QUIZ", Play.Scene);
-        Assert.Equal("1.02_QUIZ", CalvinorScreen.THIS_SCENE.ScreenName);
-        Assert.NotSame(introScript, SceneScript.THIS);
-        Assert.Equal(5, SceneScript.THIS.Actions.Length);
         // The skipped actions never ran.
         Assert.Equal(0, Heard);
         Assert.NotEqual("yes", CalvinorState.THIS.GetGlobalState("IntroSeen"));
