@@ -43,7 +43,7 @@ public class QuizController : MonoBehaviour
 
     public void Start()
     {
-        Debug.Log("CalvinorScreen[" + CalvinorScreen.THIS_SCENE.ScreenName + "]. Quiz started.");
+        Debug.Log("CalvinorScreen[" + CalvinorScreen.THIS_SCENE?.ScreenName + "]. Quiz started.");
         CalvinorScreen.THIS_SCENE?.ActivateScreen();
 
         questionClip = UFind.First<QuizAudio>(false);
@@ -67,7 +67,7 @@ public class QuizController : MonoBehaviour
         cb.colorMultiplier = 1f;
         cb.fadeDuration = .1f;
         foreach(CalvinorQuizButton qc in QuizButtons)
-            qc.GetComponentInChildren<Button>().colors = cb;
+            qc.GetComponentInChildren<Button>(true).colors = cb;
     }
 
     private void ShowNextButton(CalvinorQuizButton[] quizButtons, int index)
@@ -115,8 +115,9 @@ public class QuizController : MonoBehaviour
         List<CalvinorQuizButton> quizButtons = new List<CalvinorQuizButton>(QuizButtons.OrderBy((CalvinorQuizButton qb) => { return qb.LogOption; }));
         PuzzleGathered.Shuffle(quizButtons);
         // Instead of moving the GameObjects, this swaps what each slot holds: correctness, log
-        // data, audio, sprite and subtitles. Slot i takes the content of shuffled entry i. The
-        // last index is never visited.
+        // data, audio, sprite and subtitles. Slot i takes the content of shuffled entry i; the
+        // entry still to come that named slot i's old content names its new holder instead. The
+        // last slot is left with the one content remaining.
         for (int i = 0; i < quizButtons.Count - 1; i++)
         {
             CalvinorQuizButton c = QuizButtons[i];
@@ -159,6 +160,9 @@ public class QuizController : MonoBehaviour
             string tmpSubr = cSubs.SubtitlesSubrip;
             cSubs.SubtitlesSubrip = nSubs.SubtitlesSubrip;
             nSubs.SubtitlesSubrip = tmpSubr;
+
+            if (c != n)
+                quizButtons[quizButtons.IndexOf(c, i + 1)] = n;
         }
 
         if (questionClip != null)

@@ -65,7 +65,7 @@ public class QuizMultiController: MonoBehaviour {
 		cb.colorMultiplier = 1.0f;
 		cb.fadeDuration = 0.1f;
 		foreach(CalvinorQuizButton qb in QuizButtons) {
-			qb.GetComponentInChildren<Button>().colors = cb;
+			qb.GetComponentInChildren<Button>(true).colors = cb;
 		}
 	}
 
@@ -165,6 +165,11 @@ public class QuizMultiController: MonoBehaviour {
 				string srt = srtA.SubtitlesSubrip;
 				srtA.SubtitlesSubrip = srtB.SubtitlesSubrip;
 				srtB.SubtitlesSubrip = srt;
+
+				// a's old content is now in b: a later entry that named a names b instead
+				if(a != b) {
+					shuffled[shuffled.IndexOf(a, i + 1)] = b;
+				}
 			}
 		}
 

@@ -22,7 +22,14 @@ public class SAHide : ScriptActionBase
 
     public SAHide(ScriptActionConfig cfg) : base(cfg)
     {
-        Metadata = JsonUtility.FromJson<SAHideMetadata>(cfg.Metadata);
+        if (cfg.Metadata != null && cfg.Metadata.Length > 0)
+        {
+            Metadata = JsonUtility.FromJson<SAHideMetadata>(cfg.Metadata);
+        }
+        else
+        {
+            Metadata = new SAHideMetadata();
+        }
         if(Config.Target != null)
         {
             IsGUI = Config.Target.GetComponent<RectTransform>() != null;
@@ -35,6 +42,7 @@ public class SAHide : ScriptActionBase
 
     public override void Start()
     {
+        TweenFinished = false;
         // Without a fade the target is deactivated immediately.
         if(Config.Target != null && Metadata.FadeOut)
         {
@@ -119,25 +127,34 @@ public class SAHide : ScriptActionBase
     }
 
     /// <summary>
-    /// Reactivates the target; only UI targets get their tween destroyed and their alpha set back
-    /// to 1.
+    /// Reactivates the target; a running tween is destroyed and the alpha is set back to 1.
     /// </summary>
     public override void Revert()
     {
         Config.Target?.SetActive(true);
         if(Config.Target != null)
         {
+            if(Tween != null)
+            {
+                GameObject.Destroy(Tween);
+                Tween = null;
+            }
             if(IsGUI)
             {
-                if(Tween != null)
-                {
-                    GameObject.Destroy(Tween);
-                    Tween = null;
-                }
                 CanvasGroup canvasGroup = Config.Target.GetComponent<CanvasGroup>();
                 if(canvasGroup != null)
                 {
                     canvasGroup.alpha = 1;
+                }
+            }
+            else if(IsSpriteRenderer)
+            {
+                SpriteRenderer spriteRenderer = UFind.FirstAll<SpriteRenderer>(Config.Target);
+                if(spriteRenderer != null)
+                {
+                    Color c = spriteRenderer.color;
+                    c.a = 1;
+                    spriteRenderer.color = c;
                 }
             }
         }

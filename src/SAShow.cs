@@ -22,9 +22,15 @@ public class SAShow : ScriptActionBase
 
     public SAShow(ScriptActionConfig cfg) : base(cfg)
     {
-        // Metadata must be valid JSON; unlike the wait actions there is no fallback when it is
-        // null or empty.
-        Metadata = JsonUtility.FromJson<SAShowMetadata>(cfg.Metadata);
+        // As in the wait actions, null or empty metadata gives the defaults.
+        if (cfg.Metadata != null && cfg.Metadata.Length > 0)
+        {
+            Metadata = JsonUtility.FromJson<SAShowMetadata>(cfg.Metadata);
+        }
+        else
+        {
+            Metadata = new SAShowMetadata();
+        }
         if(Config.Target != null)
         {
             // A RectTransform marks a UI object faded through a CanvasGroup; otherwise the first
@@ -39,6 +45,7 @@ public class SAShow : ScriptActionBase
 
     public override void Start()
     {   
+        TweenFinished = false;
         Config.Target?.SetActive(true);
         // Targets that are neither UI nor sprite are only activated, and Tween stays null.
         if(Config.Target != null && Metadata.FadeIn)

@@ -17,11 +17,10 @@ public class SAWaitSoundFinish : ScriptActionBase
 
     public SAWaitSoundFinish(ScriptActionConfig cfg) : base(cfg)
     {
-		// Metadata stays null when there is no target, so Tick and the other overrides would
-		// dereference null.
+		// With no target Audio stays null, and the wait ends at once.
+		Metadata = new SAWaitSoundMetadata();
 		if(Config.Target != null)
 		{
-			Metadata = new SAWaitSoundMetadata();
 			Metadata.Audio = UFind.FirstAll<AudioSource>(cfg.Target);
 		}
     }

@@ -107,8 +107,8 @@ public class SceneScript: MonoBehaviour {
 							}
 						}
 						// This starts the action at the new index, whether it was reached by
-						// stepping or by a jump.
-						Action.Start();
+						// stepping or by a jump; a jump past the last action has finished the script.
+						Action?.Start();
 					};
 					break;
 
@@ -226,7 +226,10 @@ public class SceneScript: MonoBehaviour {
 
 	public void GoToAndStart(int actionIndex) {
 		GoTo(actionIndex);
-		Action.Start();
+		// An invalid index leaves the script where it is, and its action is not started again.
+		if(ActionIndex == actionIndex) {
+			Action?.Start();
+		}
 	}
 
 	public void GoTo(int actionIndex) {

@@ -69,6 +69,21 @@ public class MediaTests
         game.Wait(Frame);
     }
 
+    /// <summary>Whether one of 100 shuffles trades the first two slots' answers and keeps the third's.</summary>
+    static bool TradesTheFirstTwo(CalvinorQuizButton[] slots, Action show)
+    {
+        for (int i = 0; i < 100; i++)
+        {
+            var before = slots.Select(b => b.LogOption).ToArray();
+            show();
+            if (slots[0].LogOption == before[1] && slots[1].LogOption == before[0] && slots[2].LogOption == before[2])
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
     /// <summary>2.01_ANIM's SAWaitTime counts wall-clock time, which frames run without sleeping do not spend: held, then ended.</summary>
     static void WallClockWait(float seconds) => ((SAWaitTime)SceneScript.THIS.Actions[4]).Metadata.time = seconds;
 
@@ -141,7 +156,7 @@ public class MediaTests
     }
 
     [Fact]
-    public void Slips4And5_HideBlurFollowsHideTimeAndHidingASpriteFollowsFadeOutTime()
+    public void Slips4And5_HideBlurFollowsHideTimeHidingASpriteFollowsFadeOutTimeAndIsRevertedAndASoundWaitWithoutTargetEnds()
     {
         var game = Play.New();
         var blurConfig = CalvinorBlurConfig.THIS.Config;
@@ -161,6 +176,7 @@ public class MediaTests
             {
                 new ScriptActionConfig { action = ScriptActionEnum.SAHideBlur, Target = blur, Metadata = "{}" },
                 new ScriptActionConfig { action = ScriptActionEnum.SAHide, Target = sprite.gameObject, Metadata = "{\"FadeOut\":true}" },
+                new ScriptActionConfig { action = ScriptActionEnum.SAWaitSoundFinish },
             };
         });
         SceneManager.LoadScene("FADES");
@@ -176,6 +192,15 @@ public class MediaTests
         Assert.InRange(sprite.color.a, 0.3f, 0.7f);
         game.Wait(0.6f);
         Assert.Equal(0f, sprite.color.a);
+        Assert.Equal(SceneScriptState.FINISHED, SceneScript.THIS.State);
+
+        // Reverted halfway through its fade, the sprite is shown again and stays so.
+        var hide = SceneScript.THIS.Actions[1];
+        hide.Start();
+        game.Wait(0.5f);
+        hide.Revert();
+        game.Wait(0.6f);
+        Assert.Equal(1f, sprite.color.a);
     }
 
     [Fact]
@@ -214,6 +239,7 @@ public class MediaTests
         var quiz = UnityEngine.Object.FindObjectOfType<QuizController>();
         WaitFor(game, () => quiz.Audio.isPlaying && quiz.Audio.clip.name == "question");
         Assert.DoesNotContain(quiz.QuizButtons, b => b.gameObject.activeSelf);
+        Assert.Equal(quiz.SelectedColor, quiz.QuizButtons[2].GetComponentInChildren<Button>(true).colors.pressedColor); // set on the hidden answers too
 
         game.Wait(1.5f);
         Assert.Single(quiz.QuizButtons, b => b.gameObject.activeSelf);
@@ -241,6 +267,18 @@ public class MediaTests
         Assert.True(quiz.Audio.isPlaying);
         Assert.Equal("question", quiz.Audio.clip.name);
         Assert.Equal("Which colour is the sky?", Subtitles);
+
+        // Any order of the answers can come up, the first two traded among them.
+        Assert.True(TradesTheFirstTwo(quiz.QuizButtons, quiz.Show));
+
+        // A quiz that starts with no screen in its scene still finds its answers and hides them.
+        SceneManager.LoadScene("1.02_QUIZ");
+        WaitFor(game, () => UnityEngine.Object.FindObjectOfType<QuizController>() != quiz);
+        UnityEngine.Object.Destroy(CalvinorScreen.THIS_SCENE);
+        game.Wait(Frame);
+        quiz = UnityEngine.Object.FindObjectOfType<QuizController>();
+        Assert.Equal(3, quiz.QuizButtons.Length);
+        Assert.DoesNotContain(quiz.QuizButtons, b => b.gameObject.activeSelf);
     }
 
     [Fact]
@@ -251,6 +289,7 @@ public class MediaTests
         var multi = UnityEngine.Object.FindObjectOfType<QuizMultiController>();
         WaitFor(game, () => multi.AppearedCompletely);
         Assert.Null(Play.Find("Next"));
+        Assert.Equal(multi.SelectedColor, multi.QuizButtons[2].GetComponentInChildren<Button>(true).colors.pressedColor);
 
         game.Run("click Answer apple");
         Assert.NotNull(Play.Find("Next"));
@@ -271,6 +310,9 @@ public class MediaTests
         game.Run("click Next");
         game.Wait(Frame);
         Assert.Contains("[AT=MULTIQUIZ ANSWER]: zvolené možnosti: pear, stone", Play.Log);
+
+        multi.ShuffleOptions = true;
+        Assert.True(TradesTheFirstTwo(multi.QuizButtons, multi.Show));
     }
 
     [Fact]

@@ -68,4 +68,21 @@ public static class Play
     public static GameObject Find(string name) => GameObject.Find(name);
 
     public static string Log => File.ReadAllText(Path.Combine(DataDir, "CalvinorLog.txt"));
+
+    /// <summary>What the program printed while action ran (the engine's log goes to the console).</summary>
+    public static string Printed(Action action)
+    {
+        var stdout = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+        }
+        return output.ToString();
+    }
 }

@@ -41,8 +41,11 @@ public class ScriptTests
         Assert.True(Shown("Picture"));
         Assert.False(Shown("Secret"));
 
-        // The wait counts real milliseconds, not frames: over after 250 ms and one frame.
-        Thread.Sleep(250);
+        // The wait counts real milliseconds, not frames: over after 250 ms and one frame. A jump to
+        // an invalid index in between is refused and does not start the wait again.
+        Thread.Sleep(150);
+        SceneScript.THIS.GoToAndStart(-1);
+        Thread.Sleep(100);
         game.Wait(Game.FrameTime);
         Assert.IsNotType<SAWaitTimeMS>(SceneScript.THIS.Action);
         Assert.Equal("1.01_INTRO", Play.Scene);
@@ -91,6 +94,17 @@ public class ScriptTests
         game.Run("click Next");
         Assert.IsType<SAWaitTimeMS>(SceneScript.THIS.Action);
         Assert.True(Shown("Secret"));
+
+        // An if-goto past the last action, or a jump there, finishes the script without an error.
+        game.Run("click Repeat");
+        game.Wait(2.5f);
+        var ifGoto = (SAIfGoto)SceneScript.THIS.Actions[7];
+        ifGoto.Metadata.value = "yes";
+        ifGoto.Metadata.actionIndex = SceneScript.THIS.Actions.Length;
+        Assert.DoesNotContain("Exception", Play.Printed(() => game.Run("click Next")));
+        Assert.Equal(SceneScriptState.FINISHED, SceneScript.THIS.State);
+        SceneScript.THIS.GoToAndStart(SceneScript.THIS.Actions.Length);
+        Assert.Equal(SceneScriptState.FINISHED, SceneScript.THIS.State);
     }
 
     [Fact]
