@@ -28,9 +28,9 @@ public class AlphaProxy : MonoBehaviour
             var tText = text.GetComponent<TMPro.TextMeshProUGUI>();
             tText.color = tText.color.WithA(_a);
 
-            var calvinorImg = visuals.Find("Image");
-            var hynImg = calvinorImg.GetComponent<Image>();
-            hynImg.color = hynImg.color.WithA(_a);
+            var image = visuals.Find("Image");
+            var iImg = image.GetComponent<Image>();
+            iImg.color = iImg.color.WithA(_a);
         }
     }
 

@@ -207,9 +207,9 @@ public class CalvinorScreen : MonoBehaviour {
                 result.Add(variant);
             }
 
-            foreach (Transform calvinorVariant in go.transform.GetComponentsInChildren<Transform>(true))
+            foreach (Transform child in go.transform.GetComponentsInChildren<Transform>(true))
             {
-                variant = calvinorVariant.gameObject.GetComponent<CalvinorVariant>();
+                variant = child.gameObject.GetComponent<CalvinorVariant>();
                 if (variant != null)
                 {
                     result.Add(variant);

@@ -145,15 +145,15 @@ public class QuizController : MonoBehaviour
             cLog.ActionInfo = nLog.ActionInfo;
             nLog.ActionInfo = iActionInfo;
 
-            AudioClip w = c.AudioClip;
+            AudioClip clip = c.AudioClip;
             c.AudioClip = n.AudioClip;
-            n.AudioClip = w;
+            n.AudioClip = clip;
 
             Image cImage = c.image;
             Image nImage = n.image;
-            Sprite voiceMailOverlaySprite = cImage.sprite;
+            Sprite sprite = cImage.sprite;
             cImage.sprite = nImage.sprite;
-            nImage.sprite = voiceMailOverlaySprite;
+            nImage.sprite = sprite;
 
             SubtitlesAudio cSubs = UFind.FirstAll<SubtitlesAudio>(c.gameObject);
             SubtitlesAudio nSubs = UFind.FirstAll<SubtitlesAudio>(n.gameObject);

@@ -84,19 +84,19 @@ public class QuizMultiController: MonoBehaviour {
 			return;
 		}
 
-		CalvinorQuizButton qb2 = quizButtons[index];
-		Audio.clip = qb2.AudioClip;
+		CalvinorQuizButton quizButton = quizButtons[index];
+		Audio.clip = quizButton.AudioClip;
 		Audio.Play();
-		qb2.GetComponent<SubtitlesAudio>().PlaySubtitles(Audio);
-		qb2.gameObject.SetActive(true);
+		quizButton.GetComponent<SubtitlesAudio>().PlaySubtitles(Audio);
+		quizButton.gameObject.SetActive(true);
 		// A button with no clip waits only for FadeInTime.
-		var clipLength = (qb2.AudioClip == null) ? 0f : qb2.AudioClip.length;
+		var clipLength = (quizButton.AudioClip == null) ? 0f : quizButton.AudioClip.length;
 
 		// The button is locked until the whole set has appeared; ShowNextButton re-enables it at
 		// the end.
-		qb2.transform.Find("Visuals").GetComponent<Button>().interactable = false;
-		qb2.gameObject.GetComponent<CanvasGroup>().alpha = 0f;
-		qb2.gameObject.TweenCGA(FadeInTime, 1.0f).EaseInOutSine().From(0f);
+		quizButton.transform.Find("Visuals").GetComponent<Button>().interactable = false;
+		quizButton.gameObject.GetComponent<CanvasGroup>().alpha = 0f;
+		quizButton.gameObject.TweenCGA(FadeInTime, 1.0f).EaseInOutSine().From(0f);
 		gameObject.TweenCustom(Math.Max(clipLength, FadeInTime), 1.0f).EaseInOutSine().From(0f).Then(() => {
 			gameObject.TweenCustom(DelayBetweenButtons, 1.0f).Then(() => {
 				// The recursion always continues on the QuizButtons field, not on the array passed
