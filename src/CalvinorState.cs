@@ -272,7 +272,7 @@ public class CalvinorState : MonoBehaviour
     public string? ServerTimeStr;
     public long ServerTimeSecs;
     public string? ServerNextMidnightStr;
-    public long ServerNextMidnighSecs;
+    public long ServerNextMidnightSecs;
 
     bool stateLoaded = false;
     bool stateLoading = false;
@@ -587,7 +587,7 @@ public class CalvinorState : MonoBehaviour
                 ServerTimeStr = value;
                 ServerTimeSecs = GetServerTimeSecs();
                 ServerNextMidnightStr = GetNextMidnightTimeStr("time");
-                ServerNextMidnighSecs = GetNextMidnightTimeSecs("time");
+                ServerNextMidnightSecs = GetNextMidnightTimeSecs("time");
             }
         }
     }

@@ -2,7 +2,7 @@ using Uween;
 using UnityEngine;
 using UnityEngine.Playables;
 
-public class SAWaitAniationFinishMetadata
+public class SAWaitAnimationFinishMetadata
 {
 	public PlayableDirector Director;
 }
@@ -12,7 +12,7 @@ public class SAWaitAniationFinishMetadata
 /// </summary>
 public class SAWaitAnimationFinish : ScriptActionBase
 {
-    public SAWaitAniationFinishMetadata Metadata = new SAWaitAniationFinishMetadata();
+    public SAWaitAnimationFinishMetadata Metadata = new SAWaitAnimationFinishMetadata();
 
     public SAWaitAnimationFinish(ScriptActionConfig cfg) : base(cfg)
     {
