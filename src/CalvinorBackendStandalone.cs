@@ -25,16 +25,14 @@ public static class CalvinorBackendStandalone
 
     private static void SetResponse<T>(CalvinorRequest request, T data) where T : struct
     {
-        string responseStr = "{\"result\":\"Ok\",\"data\":" + JsonUtility.ToJson(data) + "}";
-        request.Response = responseStr;
+        request.Response = "{\"result\":\"Ok\",\"data\":" + JsonUtility.ToJson(data) + "}";
     }
 
     private static void SetResponse(CalvinorRequest request, string key, string value)
     {
         // This text is not valid JSON, because the brackets hold a key and value pair. Callers
         // read the value from ResponseGetState instead.
-        string responseStr = "{\"result\":\"Ok\",\"data\": [\"" + key + "\":\"" + value + "\"]}";
-        request.Response = responseStr;
+        request.Response = "{\"result\":\"Ok\",\"data\": [\"" + key + "\":\"" + value + "\"]}";
         request.ResponseGetState = new Dictionary<string, string>();
         request.ResponseGetState[key] = value;
     }
@@ -64,10 +62,8 @@ public static class CalvinorBackendStandalone
     {
         ReadRequest(request, out string Session, out string ChapterName, out string VariantName, out string ScreenName);
 
-        string ActionType = "";
-        string ActionInfo = "";
-        GetFormData(request, "action_type", out ActionType);
-        GetFormData(request, "action_info", out ActionInfo);
+        GetFormData(request, "action_type", out string ActionType);
+        GetFormData(request, "action_info", out string ActionInfo);
 
         PlayerAction(Session, ChapterName, VariantName, ScreenName, ActionType, ActionInfo);
         SetResponseOk(request);
@@ -129,10 +125,8 @@ public static class CalvinorBackendStandalone
     {
         ReadRequest(request, out string Session, out string ChapterName, out string VariantName, out string ScreenName);
 
-        string puzzle_index = "";
-        string first_run = "";
-        GetFormData(request, "puzzle_index", out puzzle_index, "");
-        GetFormData(request, "first_run", out first_run, "false");
+        GetFormData(request, "puzzle_index", out string puzzle_index, "");
+        GetFormData(request, "first_run", out string first_run, "false");
         string date = System.DateTime.Now.ToString(DATETIME_FORMAT);
 
         // Any value of first_run other than "false", ignoring case, counts as the first run, and
@@ -158,10 +152,8 @@ public static class CalvinorBackendStandalone
     {
         ReadRequest(request, out string Session, out string ChapterName, out string VariantName, out string ScreenName);
 
-        string puzzle_index = "";
-        string first_run = "";
-        GetFormData(request, "puzzle_index", out puzzle_index, "");
-        GetFormData(request, "first_run", out first_run, "false");
+        GetFormData(request, "puzzle_index", out string puzzle_index, "");
+        GetFormData(request, "first_run", out string first_run, "false");
         string date = System.DateTime.Now.ToString(DATETIME_FORMAT);
 
         if (first_run.ToLower() != "false")

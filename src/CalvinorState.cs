@@ -646,8 +646,7 @@ public class CalvinorState : MonoBehaviour
 
     private string GetFQN(string name)
     {
-        string? result = "";
-        state.TryGetValue(name, out result);
+        state.TryGetValue(name, out string? result);
         if (result != null)
         {
             return result;
@@ -657,23 +656,20 @@ public class CalvinorState : MonoBehaviour
 
     private string Get(string chapter, string name)
     {
-        string? result = "";
-        state.TryGetValue(chapter + '.' + name, out result);
+        state.TryGetValue(chapter + '.' + name, out string? result);
         // A missing key returns null, which the adapters treat as the default.
         return result;
     }
 
     private string Get(string chapter, string variant, string name)
     {
-        string? result = "";
-        state.TryGetValue(chapter + '.' + variant + '.' + name, out result);
+        state.TryGetValue(chapter + '.' + variant + '.' + name, out string? result);
         return result;
     }
 
     private string Get(string chapter, string variant, string screen, string name)
     {
-        string? result = "";
-        state.TryGetValue(chapter + '.' + variant + '.' + screen + '.' + name, out result);
+        state.TryGetValue(chapter + '.' + variant + '.' + screen + '.' + name, out string? result);
         return result;
     }
 

@@ -22,7 +22,7 @@ public class SAShowQuiz : ScriptActionBase
 		}
 		else
 		{
-			quiz?.Show();
+			quiz.Show();
 		}
     }
 
