@@ -156,7 +156,7 @@ public class MediaTests
     }
 
     [Fact]
-    public void Slips4And5_HideBlurFollowsHideTimeHidingASpriteFollowsFadeOutTimeAndIsRevertedAndASoundWaitWithoutTargetEnds()
+    public void Job06_HideBlurFollowsHideTimeHidingASpriteFollowsFadeOutTimeAndIsRevertedAndASoundWaitWithoutTargetEnds()
     {
         var game = Play.New();
         var blurConfig = CalvinorBlurConfig.THIS.Config;
@@ -328,7 +328,7 @@ public class MediaTests
         game.Run("click PuzzleButton");
         WaitFor(game, () => Play.Scene == Scenes.Puzzle);
         game.Wait(Frame);
-        Assert.Equal(CalvinorState.THIS.GetChapterVariant("CH1"), CalvinorState.THIS.Variant); // slip 7
+        Assert.Equal(CalvinorState.THIS.GetChapterVariant("CH1"), CalvinorState.THIS.Variant); // the first chapter's variant
         Assert.Equal("a", CalvinorState.THIS.Variant);
         var pieces = UnityEngine.Object.FindObjectOfType<PuzzleGathered>().Pieces;
         Assert.True(pieces[0].enabled);
@@ -400,7 +400,7 @@ public class MediaTests
 
         game.Wait(1.5f);
         StartAnim(game);
-        game.Run("click Next"); // slip 6: before the animation ends
+        game.Run("click Next"); // before the animation ends
         Assert.Contains("[AT=NEXT]: during the animation", Play.Log);
         Assert.DoesNotContain("after the animation", Play.Log);
 
